@@ -337,7 +337,7 @@ public class GameManager : MonoBehaviour
             var properties = DataController.Instance.rules.resources[type];
             if (properties.persists)
             {
-                newTile.held[type] = Mathf.Max(oldTile.held[type], newTile.limit[type]);
+                newTile.held[type] = Mathf.Min(oldTile.held[type], newTile.limit[type]);
             }
         }
     }

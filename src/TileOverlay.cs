@@ -116,7 +116,7 @@ public class TileOverlay : MonoBehaviour {
     {
         var uic = UIController.Instance;
         var overlayColor = Color.clear;
-        if (uic.OverlayMode == UIController.TileOverlayMode.None)
+        if (uic.OverlayMode == UIController.TileOverlayMode.Off)
         {
             if (overlayCubesActive)
             {
@@ -291,7 +291,7 @@ public class TileOverlay : MonoBehaviour {
             propagationArrow.localPosition = childPlacementPosition;
         }
         var dir = owningTile.propagationDirection;
-        if(dir == Direction.Null)
+        if(dir == Direction.None)
         {
             propagationArrow.gameObject.SetActive(false);
         }

@@ -27,7 +27,7 @@ public class TileOverlaySelectionButton : MonoBehaviour, IPointerEnterHandler, I
     }
 
     string GetLabel() {
-        if (mode == UIController.TileOverlayMode.None) {
+        if (mode == UIController.TileOverlayMode.Off) {
             if (isHovered) {
                 return "Hide Bar Graphs";
             } else {

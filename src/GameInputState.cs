@@ -1,0 +1,7 @@
+public enum GameInputState
+{
+    none,
+    down,
+    held,
+    up
+}

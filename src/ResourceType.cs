@@ -1,0 +1,22 @@
+public enum ResourceType
+{
+    Work,
+    Food,
+    People,
+    Wood,
+    Energy,
+    Plastics,
+    Occupants,
+    Waste,
+    Metals,
+    Unrest,
+    Water,
+    Goods,
+    Stone,
+    Glass,
+    Machinery,
+    Tools,
+    Research,
+    Score,
+    MAX
+}

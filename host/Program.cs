@@ -251,7 +251,9 @@ public static class Host
             var text = go.GetComponent<Text>();
             if (text != null && text.text.Length > 0 && !go.GetComponentInParent<Selectable>())
             {
-                output.AppendLine(go.name + ": " + text.text.Replace("\n", " "));
+                var icon = go.transform.parent ? go.transform.parent.GetComponent<Image>() : null;
+                string iconName = icon != null && icon.sprite ? " (" + icon.sprite.name + ")" : "";
+                output.AppendLine(go.name + ": " + text.text.Replace("\n", " ") + iconName);
             }
         }
         output.AppendLine("buttons: " + string.Join(" ", controls));

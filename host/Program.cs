@@ -121,12 +121,12 @@ public static class Host
     {
         int n = 1;
         int space = target.LastIndexOf(' ');
-        if (space > 0 && int.TryParse(target.Substring(space + 1), out int parsed))
+        if (!Find(target, 1) && space > 0 && int.TryParse(target.Substring(space + 1), out int parsed))
         {
             n = parsed;
             target = target.Substring(0, space);
         }
-        var found = Engine.AllActive().Where(go => Visible(go) && Matches(go, target)).Skip(n - 1).FirstOrDefault();
+        var found = Find(target, n);
         if (found == null)
         {
             return "nothing named '" + target + "' (" + n + ") on screen";
@@ -146,6 +146,11 @@ public static class Host
         }
         Engine.Frame();
         return "";
+    }
+
+    static GameObject Find(string target, int n)
+    {
+        return Engine.AllActive().Where(go => Visible(go) && Matches(go, target)).Skip(n - 1).FirstOrDefault();
     }
 
     static void Hover(GameObject target)
@@ -282,6 +287,9 @@ public static class Host
             : label != name ? label : "";
         var selectable = go.GetComponent<Selectable>();
         string off = selectable != null && !selectable.interactable ? " (off)" : "";
-        return "[" + name + (value.Length > 0 ? ": " + value : "") + off + "]";
+        var image = go.GetComponent<Image>();
+        string tint = image == null || image.color == Color.white || image.color == Color.clear ? ""
+            : image.color == Color.green ? " (green)" : image.color == Color.black ? " (dark)" : " (tinted)";
+        return "[" + name + (value.Length > 0 ? ": " + value : "") + off + tint + "]";
     }
 }

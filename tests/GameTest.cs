@@ -13,6 +13,7 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
         Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", dataPath);
         Host.Start();
     }

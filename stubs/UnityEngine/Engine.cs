@@ -25,7 +25,6 @@ namespace UnityEngine
         static readonly Dictionary<int, Action> sceneBuilders = new Dictionary<int, Action>();
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         static int pendingScene = -1;
-        internal static int activeScene = -1;
 
         public static void RegisterScene(int buildIndex, Action build) => sceneBuilders[buildIndex] = build;
 
@@ -175,7 +174,6 @@ namespace UnityEngine
             {
                 if (!go.dontDestroyOnLoad) DestroyNow(go);
             }
-            activeScene = index;
             var before = new HashSet<GameObject>(roots);
             building = true;
             try { sceneBuilders[index](); }
@@ -184,7 +182,7 @@ namespace UnityEngine
             {
                 if (!before.Contains(go) && go.activeInHierarchy) Activate(go);
             }
-            SceneManagement.SceneManager.RaiseSceneLoaded(index);
+            SceneManagement.SceneManager.RaiseSceneLoaded();
         }
 
         // ---- life cycle ----
@@ -333,7 +331,6 @@ namespace UnityEngine
                     case WaitForEndOfFrame _: ready = endOfFrame; break;
                     case WaitForSeconds w: ready = !endOfFrame && Time.time >= co.resumeTime; break;
                     case Coroutine other: ready = other.done; break;
-                    case AsyncOperation op: ready = op.isDone; break;
                     default: ready = !endOfFrame; break;
                 }
                 if (ready) Step(co);
@@ -432,7 +429,7 @@ namespace UnityEngine
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) list.Add(f);
                 }
             }
@@ -517,8 +514,5 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-    }
+    public class AsyncOperation : YieldInstruction { }
 }

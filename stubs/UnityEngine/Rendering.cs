@@ -203,11 +203,9 @@ namespace UnityEngine
 
         public MainModule main => new MainModule { system = this };
         public EmissionModule emission => new EmissionModule { system = this };
-        public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
 
-        public void Play() => isPlaying = true;
-        public void Emit(EmitParams emitParams, int count) => particleCount += count;
+        public void Play() { }
+        public void Emit(EmitParams emitParams, int count) { }
     }
 
     public class AudioClip : Object

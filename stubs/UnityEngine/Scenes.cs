@@ -7,10 +7,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public struct Scene
-    {
-        public int buildIndex { get; internal set; }
-    }
+    public struct Scene { }
 
     public static class SceneManager
     {
@@ -20,21 +17,11 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
-            var op = new AsyncOperation();
             Engine.LoadScene(sceneBuildIndex);
-            sceneLoaded += Done;
-            return op;
-
-            void Done(Scene s, LoadSceneMode m)
-            {
-                op.isDone = true;
-                sceneLoaded -= Done;
-            }
+            return new AsyncOperation();
         }
 
-        public static Scene GetActiveScene() => new Scene { buildIndex = Engine.activeScene };
-
-        internal static void RaiseSceneLoaded(int index) => sceneLoaded?.Invoke(new Scene { buildIndex = index }, LoadSceneMode.Single);
+        internal static void RaiseSceneLoaded() => sceneLoaded?.Invoke(new Scene(), LoadSceneMode.Single);
     }
 }
 

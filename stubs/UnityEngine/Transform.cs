@@ -57,7 +57,6 @@ namespace UnityEngine
 
         public void LookAt(Vector3 worldPosition) => m_LocalRotation = Quaternion.LookRotation(worldPosition - position);
 
-        public void LookAt(Transform target) => LookAt(target.position);
     }
 
     public class RectTransform : Transform

@@ -47,6 +47,14 @@ public abstract class GameTest : IDisposable
 
     protected static void Place(string category, string tileName, int x, int y)
     {
-        Assert.Equal("", Run("click " + category, "click " + tileName, "tile " + x + " " + y, "lmb"));
+        var selected = TileShopUI.Instance.CurrentTile;
+        if (selected == null || selected.shopCategory != category)
+        {
+            Assert.Equal("", Run("click " + category));
+        }
+        Assert.Equal("", Run("click " + tileName));
+        Assert.Equal("", Run("tile " + x + " " + y));
+        Assert.Equal("", Run("lmb"));
+        Assert.Equal(tileName, TileAt(x, y).tileName);
     }
 }

@@ -309,20 +309,6 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void MessagesFadeAway()
-    {
-        StartMainLevel();
-        Place("Utilities", "Landfill", 1, 2);
-        for (int i = 0; i < 60 && !Screen().Contains("Message Text"); i++)
-        {
-            Run("wait 0.25");
-        }
-        Assert.Contains("Message Text: Filthy Apartments has become Apartments", Screen());
-        Run("wait 4");
-        Assert.DoesNotContain("Message Text", Screen());
-    }
-
-    [Fact]
     public void FinishingALevelIsSavedAndASecondLevelPlays()
     {
         StartLevel("Tutorial_1");

@@ -63,8 +63,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;

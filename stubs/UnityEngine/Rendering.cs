@@ -124,8 +124,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -149,7 +147,7 @@ namespace UnityEngine
                         if (near <= far && far >= 0 && Mathf.Max(near, 0) < best)
                         {
                             best = Mathf.Max(near, 0);
-                            hitInfo = new RaycastHit { collider = box, distance = best, point = origin + d * best };
+                            hitInfo = new RaycastHit { collider = box };
                         }
                     }
                 }

@@ -71,9 +71,12 @@ static class GameScene
         ui.scoreText = Ui.Text("Score", hud.transform);
         ui.goalText = Ui.Text("Goal", hud.transform);
         ui.cheatText = Ui.Text("Cheats", hud.transform, "Cheats on").gameObject;
+        ui.cheatText.SetActive(false);
         ui.floatingTextPrefab = Prefabs.FloatingText;
         var tickTock = Ui.Obj("Tick Tock", hud.transform).AddComponent<AudioSource>();
         tickTock.clip = UnityEngine.Resources.Load<AudioClip>("Audio/tick_tock");
+        var options = AppManager.Instance.LoadOptionsData();
+        tickTock.volume = options.masterVolume * options.effectsVolume;
         ui.tickTockAudio = tickTock;
 
         var overlays = new List<TileOverlaySelectionButton>();

@@ -270,12 +270,34 @@ public static class Host
             {
                 for (int x = 0; x < board.GetLength(0); x++)
                 {
-                    output.Append("[" + (board[x, y] ? board[x, y].tileName : "") + "]");
+                    output.Append("[" + (board[x, y] ? board[x, y].tileName + Overlay(board[x, y].Overlay) : "") + "]");
                 }
                 output.AppendLine();
             }
         }
         return output.ToString().TrimEnd();
+    }
+
+    static readonly string[] ArrowDirections = { "South", "West", "North", "East" };
+
+    // What a tile's overlay objects show: the bar while its cubes are on, the flow arrow, the alerts that emit.
+    static string Overlay(TileOverlay overlay)
+    {
+        string shown = "";
+        if (overlay.lowerCube.gameObject.activeSelf)
+        {
+            shown += " " + Mathf.RoundToInt(overlay.lowerCube.localScale.y / 48 * 100) + "%";
+        }
+        var arrow = overlay.transform.Cast<Transform>().FirstOrDefault(t => t.name == "Propagation Arrow(Clone)");
+        if (arrow != null && arrow.gameObject.activeSelf)
+        {
+            shown += " " + ArrowDirections[Mathf.RoundToInt(arrow.localEulerAngles.y / 90) & 3];
+        }
+        foreach (var alert in overlay.alertIconsT.GetComponentsInChildren<ParticleSystem>().Where(p => p.emission.enabled))
+        {
+            shown += " !" + alert.name.Replace(" Alert(Clone)", "");
+        }
+        return shown;
     }
 
     static string Control(GameObject go)

@@ -41,7 +41,8 @@ static class Ui
         return image;
     }
 
-    // A button with an Image and a child Text as its label; onClick wired as the scene wires it.
+    // A button with an Image and a child Text as its label; onClick wired as the scene wires it, with
+    // the click sound of a plain button.
     public static Button Button(string name, Transform parent, string label, UnityAction onClick = null, bool active = true)
     {
         var go = Panel(name, parent, active);
@@ -51,6 +52,7 @@ static class Ui
         if (onClick != null)
         {
             button.onClick.AddListener(onClick);
+            go.AddComponent<PlaySoundOnButtonPress>().clipId = "click";
         }
         return button;
     }

@@ -209,8 +209,7 @@ public class GameManager : MonoBehaviour
         {
             InLevelVideoScreen.Instance.PlayVideo(currentLevel.startVideo);
         }
-
-        if (currentLevel.showPerks)
+        else if (currentLevel.showPerks)
         {
             PerkSelectionWindow.Instance.Show();
         }
@@ -220,6 +219,10 @@ public class GameManager : MonoBehaviour
 
     public void OnStartVideoCompleted()
     {
+        if (LevelManager.Instance.GetCurrentLevel().showPerks)
+        {
+            PerkSelectionWindow.Instance.Show();
+        }
     }
 
     //Transfers values from original tile version to instantiated version;

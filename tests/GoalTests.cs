@@ -62,7 +62,7 @@ public class GoalTests : GameTest
     static void StartMainLevel()
     {
         StartLevel("main_level");
-        Run("click Skip Video", "click Perk 1", "wait 1");
+        Run("click Skip Video", "wait 1", "click Perk 1", "wait 1");
     }
 
     [Fact]

@@ -8,7 +8,7 @@ public class PlayTests : GameTest
     static void StartMainLevel(int perk = 1)
     {
         StartLevel("main_level");
-        Run("click Perk " + perk, "click Skip Video", "wait 1");
+        Run("click Skip Video", "wait 1", "click Perk " + perk, "wait 1");
     }
 
     [Fact]
@@ -18,14 +18,17 @@ public class PlayTests : GameTest
         string screen = Screen();
         Assert.Contains("Goal: Grow your city", screen);
         Assert.Contains("[Utilities] [Housing] [Production] [Digs] [Parks]", screen);
-        Assert.Contains("[Perk 1: Start with 100 more plastics]", screen);
+        Assert.DoesNotContain("Perk 1", screen);
         Assert.Contains("[Skip Video: Skip]", screen);
         Assert.Contains("board:\n[Grass][Shrubland][Grass][Grass][Ruins][Ruins][Grass][River]", screen);
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(20, Bank(ResourceType.Wood));
         Assert.Equal(new Vector3(140, 500, 100), Camera.main.transform.position);
-        Run("click Skip Video", "wait 1");
-        Assert.DoesNotContain("Skip Video", Screen());
+        screen = Run("wait 6", "screen");
+        Assert.DoesNotContain("Skip Video", screen);
+        Assert.Contains("[Perk 1: Start with 100 more plastics]", screen);
+        Assert.Contains("Timer: Time Left: 20:00", screen);
+        Assert.Equal(0f, Time.timeScale);
 
         Host.Start();
         StartLevel("Tutorial_1");
@@ -125,25 +128,21 @@ public class PlayTests : GameTest
     public void GraphOverlaysShowAndHideTheBars()
     {
         StartLevel("Tutorial_1");
-        var apartments = TileAt(2, 2).Overlay;
-        var grass = TileAt(0, 0).Overlay;
         Assert.Contains("[Overlay Food: Toggle Food Graph]", Run("hover Overlay Food", "screen"));
         Run("click Overlay Food");
         Assert.Equal(UIController.TileOverlayMode.Resource, UIController.Instance.OverlayMode);
-        Assert.True(apartments.upperCube.gameObject.activeSelf);
-        Assert.False(grass.upperCube.gameObject.activeSelf);
-        Assert.Equal(48f, apartments.upperCube.localScale.y);
+        Assert.Contains("\n[Trail][Trail][Apartments 0%", Screen());
         Assert.Contains("about_graphs", SaveGameManager.Data.unlockedTutorials);
 
         Run("click Overlay Food");
         Assert.Equal(UIController.TileOverlayMode.Off, UIController.Instance.OverlayMode);
-        Assert.False(apartments.upperCube.gameObject.activeSelf);
+        Assert.DoesNotContain("[Apartments 0%", Screen());
 
         Run("click Overlay CurrentEfficiency");
-        Assert.True(apartments.lowerCube.gameObject.activeSelf);
+        Assert.Contains("[Apartments 0%", Screen());
         Assert.Contains("about_efficiency", SaveGameManager.Data.unlockedTutorials);
         Run("click Overlay Off");
-        Assert.False(apartments.lowerCube.gameObject.activeSelf);
+        Assert.DoesNotContain("[Apartments 0%", Screen());
     }
 
     [Fact]
@@ -154,15 +153,13 @@ public class PlayTests : GameTest
         Run("rmb", "tile 3 4", "key R");
         var farm = TileAt(3, 4);
         Assert.Equal(Direction.North, farm.propagationDirection);
-        var arrow = farm.Overlay.transform.Cast<Transform>().Single(t => t.name == "Propagation Arrow(Clone)");
-        Assert.True(arrow.gameObject.activeSelf);
-        Assert.Equal(180f, arrow.localEulerAngles.y);
+        Assert.Contains("[Farm North", Screen());
+        Assert.Contains("[Farm East", Run("key R", "screen"));
+        Assert.Contains("[Farm South", Run("key R", "screen"));
+        Assert.Contains("[Farm West", Run("key R", "screen"));
         Run("key R");
-        Assert.Equal(Direction.East, farm.propagationDirection);
-        Assert.Equal(-90f, arrow.localEulerAngles.y);
-        Run("key R", "key R", "key R");
         Assert.Equal(Direction.None, farm.propagationDirection);
-        Assert.False(arrow.gameObject.activeSelf);
+        Assert.Matches(@"\[Farm( !\w+)*\]", Screen());
         Run("tile 0 0", "key R");
         Assert.Equal(Direction.None, TileAt(0, 0).propagationDirection);
     }
@@ -345,6 +342,12 @@ public class PlayTests : GameTest
         Assert.Equal("resource_view_select", source.clip.name);
         Run("click Production");
         Assert.Equal("buy_category_select", source.clip.name);
+        Assert.Equal(0.25f, UIController.Instance.tickTockAudio.volume);
+
+        Host.Start();
+        Run("wait 4", "click Options");
+        Assert.Equal("click", AudioManager.Instance.effectsSource.clip.name);
+        Assert.Equal(0.25f, AudioManager.Instance.effectsSource.volume);
     }
 
     [Fact]

@@ -45,6 +45,7 @@ public class RuleTests : GameTest
         Place("Production", "Logging Site", 2, 4);
         Assert.True(WaitFor(() => TileAt(1, 4).statusText == "Too much waste.", 20));
         Assert.Equal(5, Held(1, 4, ResourceType.Waste));
+        Assert.Contains("[Encampment !Waste]", Screen());
         Assert.Contains("place_landfill", SaveGameManager.Data.unlockedTutorials);
         Run("wait 6");
         int wood = Bank(ResourceType.Wood);

@@ -95,7 +95,7 @@ public static class Host
                 default: return "unknown command: " + words[0] + "\n" + Help;
             }
         }
-        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+        catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException || e is ArgumentException)
         {
             return "bad command: " + line + "\n" + Help;
         }

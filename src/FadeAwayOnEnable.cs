@@ -14,7 +14,7 @@ public class FadeAwayOnEnable : MonoBehaviour
         text = transform.GetComponentInChildren<Text>();
         image.color = new Color(image.color.r, image.color.g, image.color.b, 1f);
         text.color = new Color(text.color.r, text.color.g, text.color.b, 1f);
-        StartCoroutine("FadeAway", 1f);
+        StartCoroutine("FadeAway");
     }
 
     IEnumerator FadeAway()

@@ -183,8 +183,8 @@ public class GameManager : MonoBehaviour
                 TileLoader nextTileInfo;
                 if (!allTiles.TryGetValue(tileName, out nextTileInfo))
                 {
-                    Debug.LogError("Invalid tile name '" + tileName + "' when loading line " + lineNum + " of the starting map... skipping tile!(Check that the tile is listed in TilesData.)");
-                    continue;
+                    Debug.LogError("Invalid tile name '" + tileName + "' when loading line " + lineNum + " of the starting map... using the default tile!(Check that the tile is listed in TilesData.)");
+                    nextTileInfo = allTiles[DataController.Instance.rules.defaultTile];
                 }
 
                 InstantiateTile(boardX, height, nextTileInfo);
@@ -197,6 +197,10 @@ public class GameManager : MonoBehaviour
         {
             for (int y = 0; y < board.GetLength(1); y++)
             {
+                if (!board[x, y])
+                {
+                    InstantiateTile(x, y, DataController.Instance.rules.defaultTile);
+                }
                 board[x, y].UpdateDisplayModel();
             }
         }
@@ -377,7 +381,7 @@ public class GameManager : MonoBehaviour
 
         if (!tile.model_none && !tile.model_up && !tile.model_straight && !tile.model_corner && !tile.model_tee)
         {
-            parentTransform.localEulerAngles = new Vector3(0, 90 * Random.Range(0, 3), 0);
+            parentTransform.localEulerAngles = new Vector3(0, 90 * Random.Range(0, 4), 0);
         }
 
         return tile;
@@ -497,8 +501,11 @@ public class GameManager : MonoBehaviour
                 {
                     AddAmbianceAtCoord(x1, tile.board_y + i, ambianceToSend);
                     AddAmbianceAtCoord(x2, tile.board_y + i, ambianceToSend);
-                    AddAmbianceAtCoord(tile.board_x + i, y1, ambianceToSend);
-                    AddAmbianceAtCoord(tile.board_x + i, y2, ambianceToSend);
+                    if (Mathf.Abs(i) < spacing)
+                    {
+                        AddAmbianceAtCoord(tile.board_x + i, y1, ambianceToSend);
+                        AddAmbianceAtCoord(tile.board_x + i, y2, ambianceToSend);
+                    }
                 }
                 ambianceToSend /= 2;
                 spacing++;

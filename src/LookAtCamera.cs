@@ -12,6 +12,6 @@ public class LookAtCamera : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         lookAtThis = (transform.position - directionTest.transform.position);
-        transform.LookAt(lookAtThis);
+        transform.LookAt(transform.position + lookAtThis);
     }
 }

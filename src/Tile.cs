@@ -170,7 +170,7 @@ public class Tile : MonoBehaviour
 
         Transform planeTransform = highlightPlane.transform;
         Vector3 temp = planeTransform.position;
-        planeTransform.position.Set(temp.x, iconLocation.y + 5, temp.z);
+        planeTransform.position = new Vector3(temp.x, iconLocation.y + 5, temp.z);
     }
 
     /// <summary>
@@ -386,6 +386,7 @@ public class Tile : MonoBehaviour
                     destroyed = true;
                     var particles = Instantiate(unrest100ParticlesPrefab, T);
                     particles.Play(); 
+                    CancelInvoke("UpdateTile");
                     Invoke("ClearTile", 1.5f);
                     UIMessageManager.Instance.ShowMessage("Unrest destroys " + tileName);
                     Overlay.FinishTileTick();
@@ -722,7 +723,10 @@ public class Tile : MonoBehaviour
             }
 
             Tile chosenTile = neighbors[chosenIndex];
-            chosenTile.AddResource(type, 1);
+            if (!chosenTile.AddResource(type, 1))
+            {
+                return false;
+            }
             tilesSentTo.Add(chosenTile);
             return true;
         }

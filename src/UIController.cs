@@ -181,6 +181,7 @@ public class UIController : MonoBehaviour {
         if (Instance && Instance != this) {
             gameObject.SetActive (false);
             Destroy (gameObject);
+            return;
         }
 
         Instance = this;
@@ -227,10 +228,10 @@ public class UIController : MonoBehaviour {
 
     public bool IsGeneratorTile (TileLoader _tileInfo) {
         TileLoader tileInfo = _tileInfo;
-        bool isGeneratorTile = true;
-        for (int i = 0; i < tileInfo.costAmounts.Length; i++) {
-            if (tileInfo.costAmounts [i] > 0) {
-                isGeneratorTile = false;
+        bool isGeneratorTile = false;
+        for (int i = 0; i < tileInfo.generateAmounts.Length; i++) {
+            if (tileInfo.generateAmounts [i] > 0) {
+                isGeneratorTile = true;
             }
         }
         return isGeneratorTile;

@@ -37,6 +37,12 @@ public class PlayTests : GameTest
         Assert.DoesNotContain("Perk 1", screen);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(4, Bank(ResourceType.Wood));
+
+        Host.Start();
+        Run("wait 4", "click Play");
+        LevelManager.Instance.GetLevel("Tutorial_1").levelData = new TextAsset("[Grass][Farm][Grass]\n[Trail]\n[Grass][Nowhere][Trail]\n");
+        Run("click Tutorial_1", "wait 1");
+        Assert.Contains("board:\n[Grass][Farm][Grass]\n[Grass][Grass][Grass]\n[Grass][Grass][Trail]", Screen());
     }
 
     [Fact]
@@ -356,30 +362,39 @@ public class PlayTests : GameTest
         string folder = Path.Combine(Application.dataPath, "Vox");
         Directory.CreateDirectory(folder);
         string file = Path.Combine(folder, "Farm.vox");
+        string large = Path.Combine(folder, "Trail.vox");
         try
         {
-            File.WriteAllBytes(file, Vox(3, 2, 1));
+            File.WriteAllBytes(file, Vox(3, 2, 1, 0, 0, 0, 2, 1, 0));
+            var checkerboard = new System.Collections.Generic.List<byte>();
+            for (int i = 0; i < 32 * 32 * 8; i++)
+            {
+                if ((i % 32 + i / 32 % 32 + i / 1024) % 2 == 0) checkerboard.AddRange(new[] { (byte)(i % 32), (byte)(i / 32 % 32), (byte)(i / 1024) });
+            }
+            File.WriteAllBytes(large, Vox(32, 32, 8, checkerboard.ToArray()));
             StartLevel("Tutorial_1");
             Place("Production", "Farm", 2, 1);
             var mesh = TileAt(2, 1).tileMesh;
             Assert.Equal(new Vector3(3, 1, 2), mesh.bounds.size);
             Assert.Equal(6 * 4 * 2, mesh.vertices.Length);
             Assert.Equal(36, TileAt(2, 2).tileMesh.bounds.size.x);
+            Assert.Equal(4096 * 6 * 4, TileAt(0, 2).tileMesh.vertices.Length);
         }
         finally
         {
             File.Delete(file);
+            File.Delete(large);
         }
     }
 
-    // A MagicaVoxel file of two voxels apart in a 3 x 2 x 1 model.
-    static byte[] Vox(int x, int y, int z)
+    // A MagicaVoxel file of an x * y * z model with the voxels at the given x, y, z triples.
+    static byte[] Vox(int x, int y, int z, params byte[] voxels)
     {
         var body = new MemoryStream();
         var w = new BinaryWriter(body);
         w.Write("SIZE".ToCharArray()); w.Write(12); w.Write(0); w.Write(x); w.Write(y); w.Write(z);
-        w.Write("XYZI".ToCharArray()); w.Write(12); w.Write(0); w.Write(2);
-        w.Write(new byte[] { 0, 0, 0, 1, 2, 1, 0, 1 });
+        w.Write("XYZI".ToCharArray()); w.Write(4 + voxels.Length / 3 * 4); w.Write(0); w.Write(voxels.Length / 3);
+        for (int i = 0; i < voxels.Length; i += 3) w.Write(new byte[] { voxels[i], voxels[i + 1], voxels[i + 2], 1 });
         var file = new MemoryStream();
         var f = new BinaryWriter(file);
         f.Write("VOX ".ToCharArray()); f.Write(150);

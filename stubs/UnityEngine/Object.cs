@@ -229,6 +229,8 @@ namespace UnityEngine
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
 
+        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method.Name == methodName);
+
         public static void print(object message) => Debug.Log(message);
     }
 }

@@ -7,7 +7,22 @@ namespace UnityEngine
 {
     public class Mesh : Object
     {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
+        Vector3[] m_Vertices = new Vector3[0];
+        public Rendering.IndexFormat indexFormat { get; set; }
+
+        public Vector3[] vertices
+        {
+            get => m_Vertices;
+            set
+            {
+                if (value.Length > 65535 && indexFormat == Rendering.IndexFormat.UInt16)
+                {
+                    Debug.LogError("Mesh.vertices is too large. A mesh may not have more than 65535 vertices with a 16 bit index format.");
+                    return;
+                }
+                m_Vertices = value;
+            }
+        }
         public int[] triangles { get; set; } = new int[0];
         public Color[] colors { get; set; } = new Color[0];
         public Bounds bounds { get; set; }
@@ -225,4 +240,9 @@ namespace UnityEngine
         public void Play() => playUntil = clip ? Time.unscaledTime + clip.length : float.MinValue;
         public void Stop() => playUntil = float.MinValue;
     }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum IndexFormat { UInt16, UInt32 }
 }

@@ -47,7 +47,7 @@ public class RuleTests : GameTest
         Assert.Equal(5, Held(1, 4, ResourceType.Waste));
         Assert.Contains("[Encampment !Waste]", Screen());
         Assert.Contains("place_landfill", SaveGameManager.Data.unlockedTutorials);
-        Run("wait 6");
+        Assert.True(WaitFor(() => Held(0, 4, ResourceType.Work) + Held(1, 4, ResourceType.Work) + Held(2, 4, ResourceType.Work) == 0, 10));
         int wood = Bank(ResourceType.Wood);
         Run("wait 6");
         Assert.Equal(wood, Bank(ResourceType.Wood));

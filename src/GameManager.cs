@@ -338,7 +338,7 @@ public class GameManager : MonoBehaviour
 
     private void TransferPersistentResources(Tile oldTile, Tile newTile)
     {
-        for (int r=0; r< 18; r++)
+        for (int r=0; r< (int)ResourceType.MAX; r++)
         {
             ResourceType type = (ResourceType)r;
             var properties = DataController.Instance.rules.resources[type];
@@ -703,7 +703,7 @@ public class GameManager : MonoBehaviour
     {
         var playerResources = Player.Instance.resources;
         bool isDefaultTile = true;
-        for (int i = 0; i < 18; i++)
+        for (int i = 0; i < (int)ResourceType.MAX; i++)
         {
             ResourceType rt = (ResourceType)i;
             var playerHoldsAmount = playerResources[rt];
@@ -782,7 +782,7 @@ public class GameManager : MonoBehaviour
 
             // Update Player
             UIController uiInstance = UIController.Instance;
-            for (int i = 0; i < 18 && i < newTileInfo.costAmounts.Length; i++)
+            for (int i = 0; i < (int)ResourceType.MAX && i < newTileInfo.costAmounts.Length; i++)
             {
                 ResourceType resourceType = (ResourceType)i;
                 int amountSpent = newTileInfo.costAmounts[i];

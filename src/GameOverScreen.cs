@@ -14,7 +14,7 @@ public class GameOverScreen : MonoBehaviour
         Time.timeScale = 0;
 
         int highScore;
-        if (!SaveGameManager.Data.metricsScores.TryGetValue("POINTS", out highScore))
+        if (!SaveGameManager.Data.metricsScores.TryGetValue(GameManager.PointsMetricName, out highScore))
         {
             highScore = 10000;
         }
@@ -23,7 +23,7 @@ public class GameOverScreen : MonoBehaviour
         if (highScore < points)
         {
             newHighScore = true;
-            SaveGameManager.Data.metricsScores["POINTS"] = points;
+            SaveGameManager.Data.metricsScores[GameManager.PointsMetricName] = points;
         }
 
         scoreText.text = points.ToString("N0");

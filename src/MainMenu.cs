@@ -17,11 +17,11 @@ public class MainMenu : MonoBehaviour {
         overallDisplay.DisplayStars("Main Level",
             Utilities.GetValueOrDefault(
                 SaveGameManager.Data.metricsScores,
-                "POINTS",
+                GameManager.PointsMetricName,
                 0),
             Utilities.GetValueOrDefault(
                 SaveGameManager.Data.metricsStars,
-                "POINTS",
+                GameManager.PointsMetricName,
                 0)
             );
     }
@@ -30,11 +30,11 @@ public class MainMenu : MonoBehaviour {
         overallDisplay.DisplayStars("Main Level",
             Utilities.GetValueOrDefault(
                 SaveGameManager.Data.metricsScores,
-                "POINTS",
+                GameManager.PointsMetricName,
                 0),
             Utilities.GetValueOrDefault(
                 SaveGameManager.Data.metricsStars,
-                "POINTS",
+                GameManager.PointsMetricName,
                 0));
     }
 

@@ -67,7 +67,7 @@ public class PerkSelectionWindow : MonoBehaviour {
     }
     public void SelectPerk5() {
         foreach (TileLoader t in GameManager.Instance.allTiles.Values) {
-            t.conversionToAmounts[7] = 0;
+            t.conversionToAmounts[(int)ResourceType.Waste] = 0;
         }
         Close();
     }

@@ -20,7 +20,7 @@ public class Player : MonoBehaviour {
 
 	void Start () {
 		EnumeratedResourcesArray startResources = LevelManager.Instance.GetCurrentLevel().startingResources;
-		for (int i = 0; i < 18; i++) {
+		for (int i = 0; i < (int)ResourceType.MAX; i++) {
 			resources [(ResourceType)i] = startResources [i];
 		}
 	}
@@ -92,7 +92,7 @@ public class Player : MonoBehaviour {
 						if (tileInfo.transmitRadius > 0 && tile != null) {
 							transmitRadiusCube.SetActive (true);
 							transmitRadiusCubeT.position = tile.transform.position;
-							float newRadius = (40 * (2 * tileInfo.transmitRadius + 1));
+							float newRadius = (GameManager.BOARD_SPACING * (2 * tileInfo.transmitRadius + 1));
 							Vector3 scale = transmitRadiusCubeT.localScale;
 							scale.x = scale.z = newRadius;
 							scale.y = 2f;
@@ -125,15 +125,15 @@ public class Player : MonoBehaviour {
 								if (!canBuildHere) {
 									TutorialsManager.Instance.UnlockTutorial("place_adjacent");
 								} else if (!canAffordBuild) {
-									if (tileInfo.costAmounts[3] > resources[ResourceType.Wood]) {
+									if (tileInfo.costAmounts[(int)ResourceType.Wood] > resources[ResourceType.Wood]) {
 										TutorialsManager.Instance.UnlockTutorial("more_wood");
-									} else if (tileInfo.costAmounts[5] > resources[ResourceType.Plastics]) {
+									} else if (tileInfo.costAmounts[(int)ResourceType.Plastics] > resources[ResourceType.Plastics]) {
 										TutorialsManager.Instance.UnlockTutorial("more_plastic");
-									} else if (tileInfo.costAmounts[8] > resources[ResourceType.Metals]) {
+									} else if (tileInfo.costAmounts[(int)ResourceType.Metals] > resources[ResourceType.Metals]) {
 										TutorialsManager.Instance.UnlockTutorial("more_metals");
-									} else if (tileInfo.costAmounts[12] > resources[ResourceType.Stone]) {
+									} else if (tileInfo.costAmounts[(int)ResourceType.Stone] > resources[ResourceType.Stone]) {
 										TutorialsManager.Instance.UnlockTutorial("more_stone");
-									} else if (tileInfo.costAmounts[14] > resources[ResourceType.Machinery]) {
+									} else if (tileInfo.costAmounts[(int)ResourceType.Machinery] > resources[ResourceType.Machinery]) {
 										TutorialsManager.Instance.UnlockTutorial("more_machinery");
 									}
 								}

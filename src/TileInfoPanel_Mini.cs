@@ -61,7 +61,7 @@ public class TileInfoPanel_Mini : MonoBehaviour {
         if (tile.IsConverter) {
             resources[resourcesAmount++].ShowEfficiency(tile.CurrentEfficiency.Average());
         }
-        for (int r = 0; r < 18; r++) {
+        for (int r = 0; r < (int)ResourceType.MAX; r++) {
             ResourceType res = (ResourceType)r;
             if (DataController.Instance.rules.resources[res].hide) {
                 continue;

@@ -71,7 +71,7 @@ public class TileInfoScreen : MonoBehaviour {
         int convertTosIndex = 0;
         int convertFromsIndex = 0;
         int conveysIndex = 0;
-        for (int r = 0; r < 18; r++) {
+        for (int r = 0; r < (int)ResourceType.MAX; r++) {
             ResourceType res = (ResourceType)r;
             if (DataController.Instance.rules.resources[res].hide) {
                 continue;

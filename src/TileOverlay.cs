@@ -64,7 +64,7 @@ public class TileOverlay : MonoBehaviour {
     void Awake()
     {
 		T = transform;
-        toUpdate = new bool[18];
+        toUpdate = new bool[(int)ResourceType.MAX];
         upperCubeGo = upperCube.gameObject;
         lowerCubeGo = lowerCube.gameObject;
         lowerCubeR = lowerCube.GetComponent<Renderer>();

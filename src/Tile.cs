@@ -328,13 +328,13 @@ public class Tile : MonoBehaviour
 
             for(int i=0;i<(int)ResourceType.MAX; ++i)
             {
-                ResourceType ite = (ResourceType)i;
-                if (resourceInfos[ite].ignoreForBecomeOnEmpty)
+                ResourceType type = (ResourceType)i;
+                if (resourceInfos[type].ignoreForBecomeOnEmpty)
                     continue;
 
                 if (useBankableForBecomeOnEmpty)
                 {
-                    if (resourceInfos[ite].bankable && held[ite] > 0)
+                    if (resourceInfos[type].bankable && held[type] > 0)
                     {
                         isEmpty = false;
                         break;
@@ -342,7 +342,7 @@ public class Tile : MonoBehaviour
                 }
                 else
                 {
-                    if(held[ite] > 0)
+                    if(held[type] > 0)
                     {
                         isEmpty = false;
                         break;
@@ -498,21 +498,21 @@ public class Tile : MonoBehaviour
                 //First we need to check that all conversion requirements are met.
                 for (int i = 0; i < (int)ResourceType.MAX; i++)
                 {
-                    ResourceType currentTile = (ResourceType)i;
-                    string resourceName = DataController.Instance.rules.resources[currentTile].name;
+                    ResourceType currentType = (ResourceType)i;
+                    string resourceName = DataController.Instance.rules.resources[currentType].name;
 
-                    int amountNeeded = conversionFrom[currentTile];
-                    int amountResult = conversionTo[currentTile];
+                    int amountNeeded = conversionFrom[currentType];
+                    int amountResult = conversionTo[currentType];
 
                     if (amountNeeded > 0)
                     {
-                        int currentAmount = held[currentTile];
+                        int currentAmount = held[currentType];
                         if (currentAmount < amountNeeded)
                         {
                             convertedThisTick = false;
                             Overlay.FlashNegativeAlert(ResourceType.MAX);
                             statusText = "Insufficient " + resourceName + " for conversion";
-                            if (currentTile == ResourceType.Work)
+                            if (currentType == ResourceType.Work)
                             {
                                 passedMetabolismCheck = true;
                             }
@@ -520,14 +520,14 @@ public class Tile : MonoBehaviour
                         }
                         else
                         {
-                            resourcesToSubtract.Add(currentTile, amountNeeded);
+                            resourcesToSubtract.Add(currentType, amountNeeded);
                         }
                     }
 
                     if (amountResult > 0)
                     {
-                        bool passingBankableCheck = resourceInfos[currentTile].bankable;
-                        if (!passingBankableCheck && held[currentTile] + amountResult > limit[currentTile])
+                        bool passingBankableCheck = resourceInfos[currentType].bankable;
+                        if (!passingBankableCheck && held[currentType] + amountResult > limit[currentType])
                         {
                             convertedThisTick = false;
                             statusText = "Insufficient space to create more " + resourceName;
@@ -535,7 +535,7 @@ public class Tile : MonoBehaviour
                         }
                         else
                         {
-                            resourcesToAdd.Add(currentTile, amountResult);
+                            resourcesToAdd.Add(currentType, amountResult);
                         }
                     }
                 }

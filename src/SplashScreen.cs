@@ -41,7 +41,7 @@ public class SplashScreen : MonoBehaviour {
 
         VideoClip clip = video.clip;
         float width = scaler.sizeDelta.x;
-        float height = width * (float)clip.height / (float)clip.width;
+        float height = width * clip.height / clip.width;
         RectTransform T = image.rectTransform;
         T.sizeDelta = new Vector2(width, height);
     }

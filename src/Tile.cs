@@ -468,8 +468,6 @@ public class Tile : MonoBehaviour
 
                 if (amount > 0)
                 {
-                    int maximum = limit[index];
-
                     if (!isFullOfWaste && ignoreAmbience || index == ResourceType.Unrest)
                     {
                         AddResource(index, amount);
@@ -641,7 +639,7 @@ public class Tile : MonoBehaviour
                                     --currentResourceHeld;
                                     --shareAmount;
 
-                                    if(tileName == "Shrubland" && (int)currentType == (int)ResourceType.People)
+                                    if(tileName == "Shrubland" && currentType == ResourceType.People)
                                     {
                                         TutorialsManager.Instance.UnlockTutorial("place_encampment");
                                     }

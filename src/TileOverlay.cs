@@ -143,13 +143,13 @@ public class TileOverlay : MonoBehaviour {
         {
 			if(owningTile.HeldAmbiance > 0)
 			{
-				var amount = ((float)owningTile.HeldAmbiance / 128f);
+				var amount = owningTile.HeldAmbiance / 128f;
 				overlayColor = Color.Lerp(uic.ambianceBaseColor, uic.ambianceHighColor, amount);
                 ShowOverlayCubes(amount);
 			}
 			else if(owningTile.HeldAmbiance < 0)
 			{
-				var amount = ((float)owningTile.HeldAmbiance / -128f);
+				var amount = owningTile.HeldAmbiance / -128f;
 				overlayColor = Color.Lerp(uic.ambianceBaseColor, uic.ambianceLowColor, amount);
                 ShowOverlayCubes(amount);
 			}
@@ -317,8 +317,6 @@ public class TileOverlay : MonoBehaviour {
 
     public void FlashBankAlert(ResourceType bankType, int bankAmount, Color color, Sprite sprite)
     {
-        var resourceDef = DataController.Instance.rules.resources[bankType];
-
         if (!bankablePopup)
         {
             bankablePopup = Instantiate<TileOverlayBankablePopup>(bankablePopupPrefab, alertIconsT);

@@ -215,8 +215,7 @@ public class UIController : MonoBehaviour {
         }
     }
 
-    public bool IsFreeTile (TileLoader _tileInfo) {
-        TileLoader tileInfo = _tileInfo;
+    public bool IsFreeTile (TileLoader tileInfo) {
         bool isFreeTile = true;
         for (int i = 0; i < tileInfo.costAmounts.Length; i++) {
             if (tileInfo.costAmounts [i] > 0) {
@@ -226,8 +225,7 @@ public class UIController : MonoBehaviour {
         return isFreeTile;
     }
 
-    public bool IsGeneratorTile (TileLoader _tileInfo) {
-        TileLoader tileInfo = _tileInfo;
+    public bool IsGeneratorTile (TileLoader tileInfo) {
         bool isGeneratorTile = false;
         for (int i = 0; i < tileInfo.generateAmounts.Length; i++) {
             if (tileInfo.generateAmounts [i] > 0) {
